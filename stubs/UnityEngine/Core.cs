@@ -129,5 +129,13 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public static class SceneManager { }
+    public struct Scene
+    {
+        public GameObject[] GetRootGameObjects() { return GameObject.all.Where(g => g.transform.parent == null).ToArray(); }
+    }
+
+    public static class SceneManager
+    {
+        public static Scene GetActiveScene() { return new Scene(); }
+    }
 }

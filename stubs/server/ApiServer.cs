@@ -32,7 +32,8 @@ public class ApiServer
             writings.Add(new Writing { id = (writings.Count + 1).ToString(), uid = uid, likes = (writings.Count * 3).ToString(), image = Png(writings.Count + 10) });
     }
 
-    public static Task Run(int port)
+    /// <summary>Starts listening on 127.0.0.1 (port 0: any free port, read back from Urls).</summary>
+    public static WebApplication Start(int port)
     {
         var builder = WebApplication.CreateSlimBuilder();
         builder.Logging.ClearProviders();
@@ -40,8 +41,9 @@ public class ApiServer
         app.Urls.Add("http://127.0.0.1:" + port);
         var server = new ApiServer();
         app.Run(server.Handle);
-        Console.WriteLine("API server stand-in on http://127.0.0.1:" + port + "/api.php?a=");
-        return app.RunAsync();
+        app.StartAsync().Wait();
+        Console.WriteLine("API server stand-in on " + app.Urls.First() + "/api.php?a=");
+        return app;
     }
 
     async Task Handle(HttpContext ctx)

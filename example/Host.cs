@@ -69,13 +69,14 @@ public class Host
         var info = new StringBuilder();
         if (go.GetComponent<Text>() is Text t) info.Append(" \"" + t.text + "\"");
         if (go.GetComponent<InputField>() is InputField f) info.Append(" [input \"" + f.text + "\"]");
-        if (go.GetComponent<Button>() is Button b) info.Append(b.enabled ? " [button]" : " [button, disabled]");
+        var label = go.transform.Find(go.name + "Text")?.GetComponent<Text>();
+        if (go.GetComponent<Button>() is Button b) info.Append((label ? " \"" + label.text + "\"" : "") + (b.enabled ? " [button]" : " [button, disabled]"));
         if (go.GetComponent<Image>() is Image i && (i.sprite != null || go.GetComponent<Button>() == null)) info.Append(Picture(i.sprite ? i.sprite.texture : null));
         if (go.GetComponent<RawImage>() is RawImage r) info.Append(Picture(r.texture));
         if (go.GetComponent<Animator>() is Animator a) info.Append(a.GetBool("MSubPanelOn") || a.GetBool("LeftPanelOn") ? " (open)" : " (closed)");
         if (go.GetComponent<InfinityScrollView>() is InfinityScrollView v) info.Append(" [list, " + v.Items.Count + " rows]");
         sb.AppendLine(new string(' ', depth * 2) + go.name + info);
-        foreach (Transform c in go.transform) if (c.gameObject.activeSelf) Show(c.gameObject, depth + 1, sb);
+        foreach (Transform c in go.transform) if (c.gameObject.activeSelf && c != label?.transform) Show(c.gameObject, depth + 1, sb);
     }
 
     static string Picture(Texture tex) { return tex == null ? " (no picture)" : " (picture " + tex.width + "x" + tex.height + ")"; }

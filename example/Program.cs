@@ -16,7 +16,7 @@ new Thread(() =>
         var cmd = line.Trim();
         if (cmd == "quit") break;
         if (cmd.StartsWith("wait ")) { Thread.Sleep((int)(double.Parse(cmd.Substring(5)) * 1000)); continue; }
-        if (cmd != "") Player.Post(() => Console.WriteLine("> " + cmd + "\n" + host.Do(cmd)));
+        if (cmd != "") Player.Post(() => { Console.WriteLine("> " + cmd); Console.WriteLine(host.Do(cmd)); });
     }
     Player.Post(() => quit = true);
 }) { IsBackground = true }.Start();

@@ -35,37 +35,22 @@ public class LoginTests
         finally { Environment.SetEnvironmentVariable("APP_OFFLINE", null); }
     }
 
-    // Jobs 2 and 3 by WWW: the code is sent, the button counts down, the cookie carries the session.
-    [Fact]
-    public void SmsCodeAndLoginByWww()
+    // Jobs 2 and 3 by WWW and by BestHTTP: the code is sent, the button counts down, the cookie carries the session.
+    [Theory]
+    [InlineData("RegBtn", "LoginBtn")]
+    [InlineData("BestRegBtn", "BestLoginBtn")]
+    public void SmsCodeAndLogin(string regButton, string loginButton)
     {
         using (var app = new App())
         {
             app.Do("tap BtnPhoneLogin");
             app.Do("type userName 13800000000");
-            app.Do("tap RegBtn");
+            app.Do("tap " + regButton);
             Assert.True(app.Dialog("发送验证码"));
             Assert.EndsWith("S后重试", app.Text("RegBtnText"));
             Assert.Equal("RegBtn is disabled", app.Do("tap RegBtn"));
             app.Do("type passWord " + app.SmsCode());
-            app.Do("tap LoginBtn");
-            Assert.True(app.Shows("PanelScan"));
-            Assert.Equal("1", PlayerPrefs.GetString("UID"));
-        }
-    }
-
-    // Jobs 2 and 3 by BestHTTP.
-    [Fact]
-    public void SmsCodeAndLoginByBestHttp()
-    {
-        using (var app = new App())
-        {
-            app.Do("tap BtnPhoneLogin");
-            app.Do("type userName 13800000000");
-            app.Do("tap BestRegBtn");
-            Assert.True(app.Dialog("发送验证码"));
-            app.Do("type passWord " + app.SmsCode());
-            app.Do("tap BestLoginBtn");
+            app.Do("tap " + loginButton);
             Assert.True(app.Shows("PanelScan"));
             Assert.Equal("1", PlayerPrefs.GetString("UID"));
             Assert.Equal(4, GlobalVar.UserID.wordIdList.Count);

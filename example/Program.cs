@@ -6,6 +6,9 @@ using UnityEngine;
 
 GlobalVar.UserID.serverURL = Environment.GetEnvironmentVariable("APP_SERVER_URL")
     ?? "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("SERVER_PORT") ?? "8765") + "/api.php?a=";
+// The recognizer's reference pictures ship with the example.
+if (Environment.GetEnvironmentVariable("APP_CHARREF") == null)
+    Environment.SetEnvironmentVariable("APP_CHARREF", System.IO.Path.Combine(AppContext.BaseDirectory, "data", "charref"));
 var host = new Host();
 bool quit = false;
 new Thread(() =>

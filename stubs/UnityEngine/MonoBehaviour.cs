@@ -141,7 +141,8 @@ namespace UnityEngine
         {
             frameCount++;
             Time.Advance();
-            while (posted.TryDequeue(out var a))
+            // What is posted while these run waits for the next frame.
+            for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--)
                 try { a(); } catch (Exception ex) { Debug.LogException(ex); }
             var starting = pendingStart.ToArray();
             pendingStart.Clear();

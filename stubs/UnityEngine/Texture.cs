@@ -62,7 +62,7 @@ namespace UnityEngine
         /// <summary>Reads the given area of the screen (the camera's picture drawn over the whole screen).</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
         {
-            var screen = WebCamTexture.screen;
+            var screen = WebCamTexture.Screen;
             for (int y = 0; y < (int)source.height && destY + y < height; y++)
                 for (int x = 0; x < (int)source.width && destX + x < width; x++)
                 {
@@ -91,6 +91,9 @@ namespace UnityEngine
     {
         // The last picture the camera showed: what the screen draws and ReadPixels reads back.
         internal static Texture2D screen;
+        static WebCamTexture playing;
+        // What the screen shows now: a playing camera's current picture.
+        internal static Texture2D Screen { get { if (playing != null && playing.isPlaying) playing.Capture(); return screen; } }
         Texture2D frame;
         public bool isPlaying { get; private set; }
 
@@ -108,23 +111,25 @@ namespace UnityEngine
         void Capture()
         {
             var file = PictureFile;
-            if (file == loaded && frame != null) return;
-            loaded = file;
-            var t = new Texture2D(2, 2);
-            if (File.Exists(file) && t.LoadImage(File.ReadAllBytes(file))) frame = t;
-            else { frame = null; return; }
-            width = frame.width; height = frame.height; rgba = frame.rgba;
+            if (file != loaded || frame == null)
+            {
+                loaded = file;
+                var t = new Texture2D(2, 2);
+                if (File.Exists(file) && t.LoadImage(File.ReadAllBytes(file))) frame = t;
+                else { frame = null; return; }
+                width = frame.width; height = frame.height; rgba = frame.rgba;
+            }
             screen = frame;
         }
 
-        public void Play() { isPlaying = true; loaded = null; Capture(); }
+        public void Play() { isPlaying = true; loaded = null; playing = this; Capture(); }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
 
         /// <summary>A playing camera delivers a new picture every frame.</summary>
         public bool didUpdateThisFrame
         {
-            get { if (!isPlaying) return false; Capture(); if (frame != null) screen = frame; return frame != null; }
+            get { if (!isPlaying) return false; Capture(); return frame != null; }
         }
     }
 }

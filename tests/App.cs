@@ -21,6 +21,8 @@ public sealed class App : IDisposable
         AndroidNativePopups.Toasts.Clear();
         Console.SetOut(TextWriter.Synchronized(output));
         Environment.SetEnvironmentVariable("APP_PLAYERPREFS", Path.GetTempFileName());
+        Environment.SetEnvironmentVariable("APP_CHARREF", Data("charref"));
+        WebCamTexture.PictureFile = "";
         if (uid != null) PlayerPrefs.SetString("UID", uid);
         server = ApiServer.Start(0);
         GlobalVar.UserID.serverURL = server.Urls.First() + "/api.php?a=";
@@ -34,6 +36,8 @@ public sealed class App : IDisposable
         if (target != null && Shows(target)) Player.Tick();
         return Host.Do(line);
     }
+    // A picture the example ships in example/data.
+    public static string Data(string name) { return Path.Combine(AppContext.BaseDirectory, "data", name); }
     public bool Until(Func<bool> done, double seconds = 10) { return Player.RunUntil(done, seconds); }
     public bool Shows(string name) { return Until(() => GameObject.Find(name) != null); }
     public string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }

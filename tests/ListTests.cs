@@ -7,8 +7,8 @@ using Xunit;
 
 public class ListTests
 {
-    static int Rows(string view) { var v = GameObject.Find(view); return v ? v.GetComponent<InfinityScrollView>().Items.Count : -1; }
-    static bool Browser(App app, string title) { return app.Until(() => InAppBrowser.LastTitle == title && InAppBrowser.LastText != null); }
+    internal static int Rows(string view) { var v = GameObject.Find(view); return v ? v.GetComponent<InfinityScrollView>().Items.Count : -1; }
+    internal static bool Browser(App app, string title) { return app.Until(() => InAppBrowser.LastTitle == title && InAppBrowser.LastText != null); }
 
     // Job 8: search an owned, a not owned and an unknown character.
     [Fact]

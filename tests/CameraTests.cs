@@ -70,7 +70,8 @@ public class CameraTests
         }
     }
 
-    // Job 13: the photo shows, is uploaded, and is then in my works and the writing list page.
+    // Job 13: the photo shows, is uploaded, and is then in my works, the refreshed showcase and the
+    // writing list page.
     [Fact]
     public void UploadWork()
     {
@@ -86,6 +87,8 @@ public class CameraTests
             app.Do("tap BtnMyWorks");
             Assert.True(app.Until(() => GameObject.Find("ItemWorksNew 1/item1")));
             app.Do("tap BtnWorksBack");
+            app.Do("tap BtnRefresh");
+            Assert.True(app.Until(() => GameObject.Find("AppreView/ItemAppre 1/item2/text2")?.GetComponent<Text>().text == "4"));
             app.Do("tap BtnAppreList");
             Assert.True(ListTests.Browser(app, "赏析列表"));
             Assert.Contains("作品 4", InAppBrowser.LastText);

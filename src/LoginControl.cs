@@ -288,10 +288,10 @@ public class LoginControl : MonoBehaviour
                 }
 
                 Debug.Log("字帖长度----------" + GlobalVar.UserID.idList.Count);
-                PlayerPrefs.SetString("ziTieID", GlobalVar.UserID.idList[0]);
+                PlayerPrefs.SetString("ziTieID", GlobalVar.UserID.idList.Count > 0 ? GlobalVar.UserID.idList[0] : string.Empty);
 
                 form = new WWWForm();
-                form.AddField("zt_id", GlobalVar.UserID.idList[0]);
+                form.AddField("zt_id", PlayerPrefs.GetString("ziTieID") == string.Empty ? "1" : PlayerPrefs.GetString("ziTieID"));
 
                 string getWordsUrl = GlobalVar.UserID.serverURL + "getWords";
                 www = new WWW(getWordsUrl, form);
@@ -536,11 +536,11 @@ public class LoginControl : MonoBehaviour
             }
 
             Debug.Log("字帖长度----------" + GlobalVar.UserID.idList.Count);
-            PlayerPrefs.SetString("ziTieID", GlobalVar.UserID.idList[0]);
+            PlayerPrefs.SetString("ziTieID", GlobalVar.UserID.idList.Count > 0 ? GlobalVar.UserID.idList[0] : string.Empty);
 
             string getWordsUrl = GlobalVar.UserID.serverURL + "getWords";
             HTTPRequest getWordsRequest = new HTTPRequest(new Uri(getWordsUrl), HTTPMethods.Post, OnGetWordsRequestFinished);
-            getWordsRequest.AddField("zt_id", GlobalVar.UserID.idList[0]);
+            getWordsRequest.AddField("zt_id", PlayerPrefs.GetString("ziTieID") == string.Empty ? "1" : PlayerPrefs.GetString("ziTieID"));
             getWordsRequest.Send();
         }
     }

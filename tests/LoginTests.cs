@@ -35,16 +35,19 @@ public class LoginTests
         finally { Environment.SetEnvironmentVariable("APP_OFFLINE", null); }
     }
 
-    // Jobs 2 and 3 by WWW and by BestHTTP: the code is sent, the button counts down, the cookie carries the session.
+    // Jobs 2 and 3 by WWW and by BestHTTP: the code is sent, the button counts down, the cookie carries the session;
+    // a new number (uid 3) owns no copybook and still reaches the scan panel.
     [Theory]
-    [InlineData("RegBtn", "LoginBtn")]
-    [InlineData("BestRegBtn", "BestLoginBtn")]
-    public void SmsCodeAndLogin(string regButton, string loginButton)
+    [InlineData("RegBtn", "LoginBtn", "13800000000", "1")]
+    [InlineData("BestRegBtn", "BestLoginBtn", "13800000000", "1")]
+    [InlineData("RegBtn", "LoginBtn", "13900000001", "3")]
+    [InlineData("BestRegBtn", "BestLoginBtn", "13900000001", "3")]
+    public void SmsCodeAndLogin(string regButton, string loginButton, string tel, string uid)
     {
         using (var app = new App())
         {
             app.Do("tap BtnPhoneLogin");
-            app.Do("type userName 13800000000");
+            app.Do("type userName " + tel);
             app.Do("tap " + regButton);
             Assert.True(app.Dialog("发送验证码"));
             Assert.EndsWith("S后重试", app.Text("RegBtnText"));
@@ -52,7 +55,8 @@ public class LoginTests
             app.Do("type passWord " + app.SmsCode());
             app.Do("tap " + loginButton);
             Assert.True(app.Shows("PanelScan"));
-            Assert.Equal("1", PlayerPrefs.GetString("UID"));
+            Assert.Equal(uid, PlayerPrefs.GetString("UID"));
+            Assert.Equal(uid == "1" ? new[] { "1" } : new string[0], GlobalVar.UserID.idList);
             Assert.Equal(4, GlobalVar.UserID.wordIdList.Count);
         }
     }

@@ -170,6 +170,9 @@ public class CheckLogin : MonoBehaviour {
 
 
 	private void OnZiTieRequestFinished(HTTPRequest ziTieRequest, HTTPResponse ziTieResponse){
+		if(ziTieResponse==null){
+			return;
+		}
 	
 		Debug.Log("请求用户拥有的字帖的返回内容"+ziTieResponse.DataAsText);
 		JsonData	jd=JsonMapper.ToObject (ziTieResponse.DataAsText);
@@ -211,6 +214,9 @@ public class CheckLogin : MonoBehaviour {
 
 	//已知ziTieId去请求对应的字
 	private void OnGetWordsRequestFinished(HTTPRequest getWordsRequest, HTTPResponse getWordsResponse){
+		if(getWordsResponse==null){
+			return;
+		}
 		Debug.Log ("请求用户拥有的第一个字帖里的字的返回内容"+getWordsResponse.DataAsText);
 		JsonData jd=JsonMapper.ToObject (getWordsResponse.DataAsText);
 		msg=(string)jd["msg"];
@@ -240,6 +246,9 @@ public class CheckLogin : MonoBehaviour {
 	 * 所有赏析的请求回调
 	 */	
 	void onAppreRequestFinished(HTTPRequest appreRequest, HTTPResponse appreResponse ){
+		if(appreResponse==null){
+			return;
+		}
 		Debug.Log ("请求所有的赏析的返回内容"+appreResponse.DataAsText);
 
 		JsonData ap=JsonMapper.ToObject (appreResponse.DataAsText);
@@ -268,6 +277,9 @@ public class CheckLogin : MonoBehaviour {
 	 * 用户上传的赏析的请求回调
 	 */
 	private void onWorksRequestFinished(HTTPRequest getWritingsRequest, HTTPResponse getWritingsResponse){
+		if(getWritingsResponse==null){
+			return;
+		}
 		Debug.Log ("请求用户上传的赏析的返回内容"+getWritingsResponse.DataAsText)	;
 	
 		JsonData jd=JsonMapper.ToObject (getWritingsResponse.DataAsText);

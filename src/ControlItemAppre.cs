@@ -111,9 +111,6 @@ public class ControlItemAppre : SingletonMono<ControlItemAppre>
     {
         yield return www;
         print(www.text);
-        // The lists are emptied before the error check, so a failed request leaves them empty.
-        GlobalVar.UserID.appreIdLIst.Clear();
-        GlobalVar.UserID.appreImgUrlList.Clear();
         if (www.error != null)
         {
             Debug.Log("fail to request..." + www.error);
@@ -126,6 +123,9 @@ public class ControlItemAppre : SingletonMono<ControlItemAppre>
             if (msg == "请求成功")
             {
                 JsonData dataTemp = data["content"]["list"];
+                // Emptied only after a success message, so a failed request leaves them as they were.
+                GlobalVar.UserID.appreIdLIst.Clear();
+                GlobalVar.UserID.appreImgUrlList.Clear();
                 listCount = dataTemp.Count;
                 for (int i = 0; i < listCount; i++)
                 {

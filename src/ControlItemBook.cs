@@ -53,11 +53,6 @@ public class ControlItemBook : SingletonMono<ControlItemBook>
     {
         yield return www;
         print(www.text);
-        // The three lists are cleared before the error check and filled in one loop, so index i
-        // gives the same copybook's id, cover and title. A failed request leaves all three empty.
-        GlobalVar.UserID.idList.Clear();
-        GlobalVar.UserID.imgUrlList.Clear();
-        GlobalVar.UserID.titleList.Clear();
         if (www.error != null) {
             Debug.Log("fail to request..." + www.error);
         }
@@ -69,6 +64,11 @@ public class ControlItemBook : SingletonMono<ControlItemBook>
                 msg = (string)data["msg"];
                 if (msg == "请求成功") {
                     JsonData dataTemp = data["content"]["list"];
+                    // The three lists are cleared after a success message and filled in one loop, so index i
+                    // gives the same copybook's id, cover and title. A failed request leaves them as they were.
+                    GlobalVar.UserID.idList.Clear();
+                    GlobalVar.UserID.imgUrlList.Clear();
+                    GlobalVar.UserID.titleList.Clear();
                     for (int i = 0; i < dataTemp.Count; i++) {
                         GlobalVar.UserID.idList.Add((string)dataTemp[i]["zt_id"]);
                         GlobalVar.UserID.imgUrlList.Add((string)dataTemp[i]["cover"]);

@@ -42,11 +42,6 @@ public class ControlItemCover : MonoBehaviour {
 		yield return www;
 		// check for errors
 		print(www.text);
-		// The lists are cleared before the error check, so a failed request or any other msg
-		// leaves them empty.
-		GlobalVar.UserID.idList.Clear ();
-		GlobalVar.UserID.imgUrlList.Clear ();
-		GlobalVar.UserID.titleList.Clear ();
 
 		if (www.error != null)
 		{
@@ -65,6 +60,10 @@ public class ControlItemCover : MonoBehaviour {
 				if(msg == "请求成功")
 				{
 					LitJson.JsonData jdlist  = jd["content"]["list"];
+					// Cleared only after a success message, so a failed request leaves the shown covers' lists.
+					GlobalVar.UserID.idList.Clear ();
+					GlobalVar.UserID.imgUrlList.Clear ();
+					GlobalVar.UserID.titleList.Clear ();
 					// All three lists are appended in step, so one position refers to the same
 					// copybook in each.
 					for(int i = 0;i < jdlist.Count;i++)

@@ -62,6 +62,10 @@ public class ControlItemWorks : RenbeVik.Samples.SingletonMono<ControlItemWorks>
 
 	private void onWorksRequestFinished(BestHTTP.HTTPRequest worksRequest,BestHTTP.HTTPResponse worksResponse )
 	{
+		if (worksResponse == null)
+		{
+			return;
+		}
 		Debug.Log("请求我的赏析返回的消息---" + worksResponse.DataAsText);
 		//创建一个Json对象并将其初始化为把响应对象携带的Json格式的数据转换成Json对象的结果
 		var jdWorks = LitJson.JsonMapper.ToObject(worksResponse.DataAsText);
@@ -122,12 +126,6 @@ public class ControlItemWorks : RenbeVik.Samples.SingletonMono<ControlItemWorks>
 		
 		// check for errors
 		print(www.text);
-		// Unlike Reload, this path clears before the error check, so a failed request empties all
-		// four lists.
-		GlobalVar.UserID.upLoadIdList.Clear ();
-		GlobalVar.UserID.likesCountList.Clear ();
-		GlobalVar.UserID.upLoadUrlList.Clear ();
-		GlobalVar.UserID.likesStatusList.Clear ();
 		
 		if (www.error != null)
 		{
@@ -143,6 +141,11 @@ public class ControlItemWorks : RenbeVik.Samples.SingletonMono<ControlItemWorks>
 			if(msg == "请求成功")
 			{
 				LitJson.JsonData jdlist  = jd["content"]["list"];
+				// As in Reload, the four lists are cleared only after a success message.
+				GlobalVar.UserID.upLoadIdList.Clear ();
+				GlobalVar.UserID.likesCountList.Clear ();
+				GlobalVar.UserID.upLoadUrlList.Clear ();
+				GlobalVar.UserID.likesStatusList.Clear ();
 				for(int i = 0;i < jdlist.Count;i++)
 				{
 					GlobalVar.UserID.upLoadIdList.Add((string)jdlist [i] ["writing_id"]);

@@ -49,6 +49,10 @@ public class ControlItemWorksNew : RenbeVik.Samples.SingletonMono<ControlItemWor
 	
 	private void onWorksRequestFinished(BestHTTP.HTTPRequest worksRequest,BestHTTP.HTTPResponse worksResponse )
 	{
+		if (worksResponse == null)
+		{
+			return;
+		}
 		Debug.Log("请求我的赏析返回的消息---" + worksResponse.DataAsText);
 		//创建一个Json对象并将其初始化为把响应对象携带的Json格式的数据转换成Json对象的结果
 		var jdWorks = LitJson.JsonMapper.ToObject(worksResponse.DataAsText);

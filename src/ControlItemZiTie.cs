@@ -83,10 +83,6 @@ void Start () {
 		yield return www;
 		// check for errors
 		print(www.text);
-		// The lists are cleared before the error check, so a failed request empties them.
-		GlobalVar.UserID.wordIdList.Clear ();
-		GlobalVar.UserID.wordNameList.Clear ();
-		GlobalVar.UserID.wordUrlList.Clear ();
 				
 		if (www.error != null)
 		{
@@ -103,6 +99,10 @@ void Start () {
 			if(msg == "请求成功")
 			{
 				LitJson.JsonData jdlist  = jd["content"]["list"];
+				// Cleared only after a success message, so a failed request leaves the shown rows' lists.
+				GlobalVar.UserID.wordIdList.Clear ();
+				GlobalVar.UserID.wordNameList.Clear ();
+				GlobalVar.UserID.wordUrlList.Clear ();
 				listCount = jdlist.Count;
 				{
 					for(int i = 0;i < listCount;i++)

@@ -55,6 +55,7 @@ public class ItemAppre : InfinityBaseItem
 		if (string.IsNullOrEmpty (path1))
 		{
 			avatar1.sprite = spriteDefault;
+			urlAva1 = string.Empty;
 		} else
 		{
 			// Set before loading so that a download finishing for an earlier row fails the URL
@@ -74,6 +75,7 @@ public class ItemAppre : InfinityBaseItem
 		if (string.IsNullOrEmpty (path2))
 		{
 			avatar2.sprite = spriteDefault;
+			urlAva2 = string.Empty;
 		} else
 		{
 			urlAva2 = path2;

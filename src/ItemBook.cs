@@ -54,6 +54,7 @@ public class ItemBook : InfinityBaseItem
 		if (string.IsNullOrEmpty (path1))
 		{
 			avatar1.sprite = spriteDefault;
+			urlAva1 = string.Empty;
 		} else
 		{
 			// Recorded first so that the download callback rejects results meant for an earlier
@@ -73,6 +74,7 @@ public class ItemBook : InfinityBaseItem
 		if (string.IsNullOrEmpty (path2))
 		{
 			avatar2.sprite = spriteDefault;
+			urlAva2 = string.Empty;
 		} else
 		{
 			urlAva2 = path2;

@@ -54,6 +54,7 @@ public class ItemWorks : InfinityBaseItem
 		if (string.IsNullOrEmpty (path1))
 		{
 			avatar1.sprite = spriteDefault;
+			urlAva1 = string.Empty;
 		} else
 		{
 			// Stored before loading so that the callback can reject a download for an earlier row.
@@ -72,6 +73,7 @@ public class ItemWorks : InfinityBaseItem
 		if (string.IsNullOrEmpty (path2))
 		{
 			avatar2.sprite = spriteDefault;
+			urlAva2 = string.Empty;
 		} else
 		{
 			urlAva2 = path2;

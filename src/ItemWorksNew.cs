@@ -54,6 +54,7 @@ public class ItemWorksNew : InfinityBaseItem
 		if (string.IsNullOrEmpty (path1))
 		{
 			avatar1.sprite = spriteDefault;
+			urlAva1 = string.Empty;
 		} else
 		{
 			// Set first so that a late download for an earlier row fails the URL check in the
@@ -73,6 +74,7 @@ public class ItemWorksNew : InfinityBaseItem
 		if (string.IsNullOrEmpty (path2))
 		{
 			avatar2.sprite = spriteDefault;
+			urlAva2 = string.Empty;
 		} else
 		{
 			urlAva2 = path2;

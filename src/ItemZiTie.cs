@@ -52,10 +52,13 @@ public class ItemZiTie : InfinityBaseItem
             return;
         }
 
-		// Names are picked by wrapping against wordUrlList's count, which must be above zero.
+		// Names and pictures are picked by wrapping against wordUrlList's count, which must be above zero.
 		text1.text = GlobalVar.UserID.wordNameList [Index * 3 % GlobalVar.UserID.wordUrlList.Count];
 		text2.text = GlobalVar.UserID.wordNameList [(Index * 3 + 1) % GlobalVar.UserID.wordUrlList.Count];
 		text3.text = GlobalVar.UserID.wordNameList [(Index * 3 + 2) % GlobalVar.UserID.wordUrlList.Count];
+		StartCoroutine (LoadAvatar1 (GlobalVar.UserID.wordUrlList [Index * 3 % GlobalVar.UserID.wordUrlList.Count]));
+		StartCoroutine (LoadAvatar2 (GlobalVar.UserID.wordUrlList [(Index * 3 + 1) % GlobalVar.UserID.wordUrlList.Count]));
+		StartCoroutine (LoadAvatar3 (GlobalVar.UserID.wordUrlList [(Index * 3 + 2) % GlobalVar.UserID.wordUrlList.Count]));
 
 		var _count = GlobalVar.UserID.wordIdList.Count;
 		// With 13 ids, row 4 shows only its first slot, since 13 and 14 are not below 13.

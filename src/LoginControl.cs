@@ -144,7 +144,7 @@ public class LoginControl : MonoBehaviour
 
         byte[] bytes;
         Dictionary<string, string> headers;
-        string postString = "type=2&tel=" + username + "&verify=" + code;
+        string postString = "type=2&tel=" + Uri.EscapeDataString(username) + "&verify=" + Uri.EscapeDataString(code);
         bytes = System.Text.Encoding.UTF8.GetBytes(postString);
         headers = new Dictionary<string, string>();
         headers["Content-Type"] = "application/x-www-form-urlencoded";
@@ -431,6 +431,10 @@ public class LoginControl : MonoBehaviour
 
     private void onRequestFinished(HTTPRequest verifyRequest, HTTPResponse verifyResponse)
     {
+        if (verifyResponse == null)
+        {
+            return;
+        }
         JsonData jd = JsonMapper.ToObject(verifyResponse.DataAsText);
         msgcode = (int)jd["code"];
         msg = (string)jd["msg"];
@@ -482,6 +486,10 @@ public class LoginControl : MonoBehaviour
 
     private void OnLoginRequestFinished(HTTPRequest LoginRequest, HTTPResponse LoginResponse)
     {
+        if (LoginResponse == null)
+        {
+            return;
+        }
 
         Debug.Log("登录的返回内容" + LoginResponse.DataAsText);
 
@@ -517,6 +525,10 @@ public class LoginControl : MonoBehaviour
 
     private void OnZiTieRequestFinished(HTTPRequest ziTieRequest, HTTPResponse ziTieResponse)
     {
+        if (ziTieResponse == null)
+        {
+            return;
+        }
         Debug.Log("请求用户拥有的字帖的返回内容" + ziTieResponse.DataAsText);
 
         JsonData jd = JsonMapper.ToObject(ziTieResponse.DataAsText);
@@ -547,6 +559,10 @@ public class LoginControl : MonoBehaviour
 
     private void OnGetWordsRequestFinished(HTTPRequest getWordsRequest, HTTPResponse getWordsResponse)
     {
+        if (getWordsResponse == null)
+        {
+            return;
+        }
 
         Debug.Log("请求用户拥有的第一个字帖里的字的返回内容" + getWordsResponse.DataAsText);
 
@@ -579,6 +595,10 @@ public class LoginControl : MonoBehaviour
 
     private void onAppreRequestFinished(HTTPRequest appreRequest, HTTPResponse appreResponse)
     {
+        if (appreResponse == null)
+        {
+            return;
+        }
         Debug.Log("请求所有的赏析的返回内容" + appreResponse.DataAsText);
 
         JsonData jd = JsonMapper.ToObject(appreResponse.DataAsText);
@@ -609,6 +629,10 @@ public class LoginControl : MonoBehaviour
 
     private void onWorksRequestFinished(HTTPRequest getWritingsRequest, HTTPResponse getWritingsResponse)
     {
+        if (getWritingsResponse == null)
+        {
+            return;
+        }
         Debug.Log("请求用户上传的赏析的返回内容" + getWritingsResponse.DataAsText);
         JsonData jd = JsonMapper.ToObject(getWritingsResponse.DataAsText);
         msg = (string)jd["msg"];

@@ -78,6 +78,10 @@ public class PanelAppreControl : MonoBehaviour
 
     private void OnUploadRequestFinished(HTTPRequest uploadRequest, HTTPResponse uploadResponse)
     {
+        if (uploadResponse == null)
+        {
+            return;
+        }
         JsonData jd = JsonMapper.ToObject(uploadResponse.DataAsText);
 
         string msg = (string)jd["msg"];
@@ -132,6 +136,7 @@ public class PanelAppreControl : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log("上传文件失败" + www.error);
+            UploadBtn.enabled = true;
         }
         else
         {

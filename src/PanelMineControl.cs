@@ -75,10 +75,9 @@ public class PanelMineControl : MonoBehaviour {
 				JsonData jdcontent = jd ["content"];
 				nicheng1 = (string)jdcontent ["nickname"];
 				Debug.Log ("昵称----------" + nicheng1);
-
+				nicheng.text=nicheng1;
+				changeNicheng.GetComponent<InputField> ().text = nicheng1;
 			}
-			nicheng.text=nicheng1;
-			changeNicheng.GetComponent<InputField> ().text = nicheng1;
 		}
 	}
 

@@ -132,7 +132,7 @@ public class ScanWord : MonoBehaviour
 	//识别图片开始
 	public void picReconizing ()
 	{
-		if (camTexture == null) {
+		if (camTexture != null) {
 			camTexture.Play ();
 		}
 
@@ -166,6 +166,8 @@ public class ScanWord : MonoBehaviour
 		Utils.texture2DToMat (TexD, img1Mat);
 
 		charFunc.GetComponent<charRecoFunc> ().findMatch (img1Mat, ref dstLable, ref dstScore);
+		Destroy (TexD);
+		img1Mat.Dispose ();
 
 	
 			

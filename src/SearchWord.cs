@@ -82,7 +82,7 @@ public class SearchWord : MonoBehaviour {
 	public void onSearchResultBtnClick(){//点击字，跳转文字页面
 		// 调出文字页面
 		videoURL = GlobalVar.UserID.serverURL + "wordPage&word_id=" + word_id + "&uid=" + uid;
-		videoTitle = search + "字";
+		videoTitle = wname + "字";
 		InAppBrowser.DisplayOptions opens = new InAppBrowser.DisplayOptions ();
 		opens.displayURLAsPageTitle = false;
 		opens.backButtonText = "返回";

@@ -37,6 +37,7 @@ public class itemCover : InfinityBaseItem
 		if (string.IsNullOrEmpty(msg))
 		{
 			avatar.sprite = spriteDefault;
+			urlAva = string.Empty;
 		} else
 		{
 			var path = msg;

@@ -44,5 +44,10 @@ public sealed class App : IDisposable
     public bool Dialog(string title) { return Until(() => MobileNativePopups.Open.Any(d => d.title == title)); }
     public string SmsCode() { Until(() => output.ToString().Contains("verification code")); return Regex.Match(output.ToString(), @"verification code (\d+)").Groups[1].Value; }
 
+    // The network fails from here on: requests get no response.
+    public void StopServer() { server.StopAsync().Wait(); }
+    public bool Threw(double seconds = 3) { return Until(() => output.ToString().Contains("Exception:"), seconds); }
+    public bool Logged(string text) { return Until(() => output.ToString().Contains(text)); }
+
     public void Dispose() { Player.Reset(); server.StopAsync().Wait(); }
 }

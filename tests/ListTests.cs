@@ -61,7 +61,12 @@ public class ListTests
             app.Do("tap CoverView/itemCover 0/item1");
             Assert.Equal("1", PlayerPrefs.GetString("ziTieID"));
             Assert.True(app.Until(() => Rows("ZiTieView") == 2));
+            Assert.True(app.Until(() => GameObject.Find("ItemZiTie 1/item1").GetComponent<Image>().sprite != null));
             Assert.Null(GameObject.Find("ItemZiTie 1/item2"));
+            // A failed reload keeps the shown characters.
+            app.StopServer();
+            app.Do("tap CoverView/itemCover 0/item1");
+            Assert.True(app.Logged("fail to request"));
             app.Do("tap ItemZiTie 1/item1");
             Assert.True(Browser(app, "大字"));
             app.Do("tap backToBookPanel");

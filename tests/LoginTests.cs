@@ -25,6 +25,11 @@ public class LoginTests
             Assert.Equal(3, GlobalVar.UserID.appreIdLIst.Count);
             Assert.Equal(new[] { "1", "3" }, GlobalVar.UserID.upLoadIdList);
         }
+        using (var app = new App("1"))
+        {
+            app.StopServer();
+            Assert.False(app.Threw());
+        }
     }
 
     [Fact]
@@ -79,6 +84,9 @@ public class LoginTests
             app.Do("tap LoginBtn");
             Assert.True(app.Dialog("手机号错误"));
             Assert.Null(GameObject.Find("PanelScan"));
+            app.StopServer();
+            app.Do("tap BestLoginBtn");
+            Assert.False(app.Threw());
         }
     }
 

@@ -21,6 +21,8 @@ namespace OpenCVForUnity
             int o = (row * cols + col) * channels;
             return (byte)((data[o] * 299 + data[o + 1] * 587 + data[o + 2] * 114) / 1000);
         }
+        // The native memory OpenCV would free; here the array is left to the garbage collector.
+        public void Dispose() { }
     }
 
     public static class Utils

@@ -152,6 +152,7 @@ namespace RenbeVik.Samples
                 yield return null;
             }
             if (isFailDownload) {
+                w.Dispose();
                 RetryAttempDownloadFile(url, processCallback, secondTimeout, maxRetry, retryCount);
             }
             else {

@@ -42,12 +42,11 @@ public sealed class App : IDisposable
     public bool Shows(string name) { return Until(() => GameObject.Find(name) != null); }
     public string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
     public bool Dialog(string title) { return Until(() => MobileNativePopups.Open.Any(d => d.title == title)); }
-    public string SmsCode() { Until(() => output.ToString().Contains("verification code")); return Regex.Match(output.ToString(), @"verification code (\d+)").Groups[1].Value; }
+    public string SmsCode() { Logged("verification code"); return Regex.Match(output.ToString(), @"verification code (\d+)").Groups[1].Value; }
 
     // The network fails from here on: requests get no response.
     public void StopServer() { server.StopAsync().Wait(); }
-    public bool Threw(double seconds = 3) { return Until(() => output.ToString().Contains("Exception:"), seconds); }
-    public bool Logged(string text) { return Until(() => output.ToString().Contains(text)); }
+    public bool Logged(string text, double seconds = 10) { return Until(() => output.ToString().Contains(text), seconds); }
 
     public void Dispose() { Player.Reset(); server.StopAsync().Wait(); }
 }

@@ -28,7 +28,7 @@ public class LoginTests
         using (var app = new App("1"))
         {
             app.StopServer();
-            Assert.False(app.Threw());
+            Assert.False(app.Logged("Exception:", 3));
         }
     }
 
@@ -86,7 +86,7 @@ public class LoginTests
             Assert.Null(GameObject.Find("PanelScan"));
             app.StopServer();
             app.Do("tap BestLoginBtn");
-            Assert.False(app.Threw());
+            Assert.False(app.Logged("Exception:", 3));
         }
     }
 

@@ -185,14 +185,14 @@ public class PanelMineControl : MonoBehaviour {
 	}
 
 	public void about(){
-		InAppBrowser.DisplayOptions opens = new InAppBrowser.DisplayOptions ();
-		opens.displayURLAsPageTitle = false;
-		opens.backButtonText = "返回";
-		opens.pageTitle = "关于我们";
-		opens.barBackgroundColor = "#F7F3E7";
-		opens.textColor = "#000000";
+		InAppBrowser.DisplayOptions options = new InAppBrowser.DisplayOptions ();
+		options.displayURLAsPageTitle = false;
+		options.backButtonText = "返回";
+		options.pageTitle = "关于我们";
+		options.barBackgroundColor = "#F7F3E7";
+		options.textColor = "#000000";
 
-		InAppBrowser.OpenURL (GlobalVar.UserID.serverURL + "aboutUs", opens);
+		InAppBrowser.OpenURL (GlobalVar.UserID.serverURL + "aboutUs", options);
 	}
 
 	// Update is called once per frame

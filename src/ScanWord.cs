@@ -45,7 +45,7 @@ public class ScanWord : MonoBehaviour
 	private string currLabel = System.String.Empty;
 	private string imgPath;
 
-	private string aa;
+	private string recoLabel;
 
 	private int count;
 
@@ -155,8 +155,7 @@ public class ScanWord : MonoBehaviour
 		//使用Texture2D类读取屏幕像素
 		yield return new WaitForEndOfFrame ();
 		ImgWidth = scanArea.GetComponent<RectTransform> ().rect.width / 1080 * Screen.width - 11;
-		float temHeight = scanArea.GetComponent<RectTransform> ().rect.height;
-		ImgHeight = temHeight / 1920 * Screen.height - 20;
+		ImgHeight = scanArea.GetComponent<RectTransform> ().rect.height / 1920 * Screen.height - 20;
 		Texture2D TexD = new Texture2D ((int)ImgWidth, (int)ImgHeight);
 
 		TexD.ReadPixels (new Rect ((Screen.width - ImgWidth) / 2, (Screen.height - ImgHeight) / 2, ImgWidth, ImgHeight), 0, 0, false);
@@ -172,15 +171,13 @@ public class ScanWord : MonoBehaviour
 	
 			
 
-		aa = dstLable [0].ToString ();
+		recoLabel = dstLable [0];
 
-		string substring = aa.Substring (0, aa.Length - 1);
-
-		result = substring;
+		result = recoLabel.Substring (0, recoLabel.Length - 1);
 
 
 
-		Debug.Log ("aa------" + aa);
+		Debug.Log ("recoLabel------" + recoLabel);
 
 		if (camTexture != null) {
 			camTexture.Stop ();
@@ -204,7 +201,7 @@ public class ScanWord : MonoBehaviour
 	}
 
 	IEnumerator WaitForRequestSearchWord(WWW www){
-		Debug.Log ("aa======" + aa);
+		Debug.Log ("recoLabel======" + recoLabel);
 		print ("调 用了WaitForRequestSearchWord");
 		yield return www;
 		if (www.error != null) {
@@ -223,14 +220,14 @@ public class ScanWord : MonoBehaviour
 				string videoURL = GlobalVar.UserID.serverURL + "wordPage&word_id=" + word_id + "&uid=" + uid;
 				string videoTitle = wname + "字";
 				Debug.Log ("videoURL----------"+videoURL);
-				InAppBrowser.DisplayOptions opens = new InAppBrowser.DisplayOptions ();
-				opens.displayURLAsPageTitle = false;
-				opens.backButtonText = "返回";
-				opens.pageTitle = videoTitle;
-				opens.barBackgroundColor = "#F7F3E7";
-				opens.textColor = "#000000";
+				InAppBrowser.DisplayOptions options = new InAppBrowser.DisplayOptions ();
+				options.displayURLAsPageTitle = false;
+				options.backButtonText = "返回";
+				options.pageTitle = videoTitle;
+				options.barBackgroundColor = "#F7F3E7";
+				options.textColor = "#000000";
 
-				InAppBrowser.OpenURL (videoURL, opens);
+				InAppBrowser.OpenURL (videoURL, options);
 			}else if (msg == "汉字不存在") {
 				MobileNativePopups.OpenAlertDialog ("汉字不存在", "请扫描您拥有的字帖里的字", "OK", () => {
 				} ); 
@@ -271,13 +268,12 @@ public class ScanWord : MonoBehaviour
 
 	public void ConvertIntPtrToByteToString (IntPtr myPtr)
 	{
-		IntPtr unmanagedPointer = myPtr;
 		//create byte
 		byte[] bytes = new byte [128];
-		Marshal.Copy (unmanagedPointer, bytes, 0, 128);
+		Marshal.Copy (myPtr, bytes, 0, 128);
 		//Convert Me
 		string wbcdStr = Encoding.UTF8.GetString (bytes, 0, Array.IndexOf (bytes, (byte)0));
 		print ("这是 ：" + wbcdStr);
-		aa = wbcdStr;
+		recoLabel = wbcdStr;
 	}
 }

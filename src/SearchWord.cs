@@ -83,13 +83,13 @@ public class SearchWord : MonoBehaviour {
 		// 调出文字页面
 		videoURL = GlobalVar.UserID.serverURL + "wordPage&word_id=" + word_id + "&uid=" + uid;
 		videoTitle = wname + "字";
-		InAppBrowser.DisplayOptions opens = new InAppBrowser.DisplayOptions ();
-		opens.displayURLAsPageTitle = false;
-		opens.backButtonText = "返回";
-		opens.pageTitle = videoTitle;
-		opens.barBackgroundColor = "#F7F3E7";
-		opens.textColor = "#000000";
+		InAppBrowser.DisplayOptions options = new InAppBrowser.DisplayOptions ();
+		options.displayURLAsPageTitle = false;
+		options.backButtonText = "返回";
+		options.pageTitle = videoTitle;
+		options.barBackgroundColor = "#F7F3E7";
+		options.textColor = "#000000";
 
-		InAppBrowser.OpenURL (videoURL, opens);
+		InAppBrowser.OpenURL (videoURL, options);
 	}
 }

@@ -87,12 +87,12 @@ public class CheckLogin : MonoBehaviour {
 				form.AddField("zt_id",GlobalVar.UserID.idList[0]);
 				string getWordsUrl=GlobalVar.UserID.serverURL+"getWords";
 				www=new WWW(getWordsUrl,form);
-				StartCoroutine(WaitForRequestWord1(www));
+				StartCoroutine(WaitForRequestWords(www));
 			}
 		}
 	}
 
-	IEnumerator WaitForRequestWord1(WWW www){
+	IEnumerator WaitForRequestWords(WWW www){
 		yield return www;
 		if(www.error!=null){
 			Debug.Log ("fail to request..."+www.error);
@@ -265,7 +265,7 @@ public class CheckLogin : MonoBehaviour {
 			}
 			// The UID is read from PlayerPrefs again rather than from the uid field; both come
 			// from the same "UID" key.
-			getWritingsUrl=GlobalVar.UserID.serverURL+"getWritings&uid="+(string)PlayerPrefs.GetString("UID");
+			getWritingsUrl=GlobalVar.UserID.serverURL+"getWritings&uid="+PlayerPrefs.GetString("UID");
 			HTTPRequest request = new HTTPRequest(new Uri(getWritingsUrl), HTTPMethods.Get, onWorksRequestFinished);	
 			request.Send();	
 		}

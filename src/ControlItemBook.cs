@@ -47,9 +47,9 @@ public class ControlItemBook : SingletonMono<ControlItemBook>
         form.AddField("uid", PlayerPrefs.GetString("UID"));
         string url = GlobalVar.UserID.serverURL + "ownZt";
         www = new WWW(url, form);
-        StartCoroutine(WaitForRequestZitie1(www));
+        StartCoroutine(WaitForRequestZitie(www));
     }
-    IEnumerator WaitForRequestZitie1(WWW www)
+    IEnumerator WaitForRequestZitie(WWW www)
     {
         yield return www;
         print(www.text);

@@ -33,11 +33,11 @@ public class ControlItemCover : MonoBehaviour {
 		
 		string getZiTieIDURL = GlobalVar.UserID.serverURL + "ownZt";
 		www = new WWW (getZiTieIDURL, form);
-		StartCoroutine(WaitForRequestZitie1(www));	
+		StartCoroutine(WaitForRequestZitie(www));	
 	}
 
 
-	IEnumerator WaitForRequestZitie1(WWW www)
+	IEnumerator WaitForRequestZitie(WWW www)
 	{
 		yield return www;
 		// check for errors

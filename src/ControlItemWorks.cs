@@ -15,7 +15,7 @@ public class ControlItemWorks : RenbeVik.Samples.SingletonMono<ControlItemWorks>
 	string videoWebViewURL;
 	string[] likeURL;
 
-	string getWordsURL;
+	string getWritingsURL;
 	string uid;
 	int listCount;
 	string msg;
@@ -41,9 +41,9 @@ public class ControlItemWorks : RenbeVik.Samples.SingletonMono<ControlItemWorks>
 			return;	
 		}
 		// Here uid comes from GlobalVar.UserID.id, not from the stored "UID" pref.
-		getWordsURL = GlobalVar.UserID.serverURL + "getWritings&uid=" + GlobalVar.UserID.id;
-		Debug.Log(getWordsURL);
-		getWritings = new WWW(getWordsURL);
+		getWritingsURL = GlobalVar.UserID.serverURL + "getWritings&uid=" + GlobalVar.UserID.id;
+		Debug.Log(getWritingsURL);
+		getWritings = new WWW(getWritingsURL);
 		StartCoroutine(WaitForRequestWritings(getWritings));	
 
 		print ("uid-----------" + GlobalVar.UserID.id);
@@ -55,8 +55,8 @@ public class ControlItemWorks : RenbeVik.Samples.SingletonMono<ControlItemWorks>
 		if (Application.internetReachability == NetworkReachability.NotReachable) {
 			return;	
 		}
-		getWordsURL = GlobalVar.UserID.serverURL + "getWritings&uid=" + GlobalVar.UserID.id;
-		BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new System.Uri (getWordsURL), onWorksRequestFinished);
+		getWritingsURL = GlobalVar.UserID.serverURL + "getWritings&uid=" + GlobalVar.UserID.id;
+		BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new System.Uri (getWritingsURL), onWorksRequestFinished);
 		request.Send();
 	}
 

@@ -15,7 +15,7 @@ public class ControlItemWorksNew : RenbeVik.Samples.SingletonMono<ControlItemWor
 	string videoWebViewURL;
 	string[] likeURL;
 
-	string getWordsURL;
+	string getWritingsURL;
 	string uid;
 	int listCount;
 	string msg;
@@ -41,9 +41,9 @@ public class ControlItemWorksNew : RenbeVik.Samples.SingletonMono<ControlItemWor
 			return;	
 		}
 
-		getWordsURL = GlobalVar.UserID.serverURL + "getWritings&uid=" + PlayerPrefs.GetString("UID");
+		getWritingsURL = GlobalVar.UserID.serverURL + "getWritings&uid=" + PlayerPrefs.GetString("UID");
 		
-		BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new System.Uri (getWordsURL), onWorksRequestFinished);
+		BestHTTP.HTTPRequest request = new BestHTTP.HTTPRequest(new System.Uri (getWritingsURL), onWorksRequestFinished);
 		request.Send();
 	}
 	

@@ -121,11 +121,11 @@ public class LoginControl : MonoBehaviour
             }
             if (www.responseHeaders.Count > 0)
             {
-                var cookiestring1 = www.responseHeaders["SET-COOKIE"];
-                string[] arrStr = cookiestring1.Split(';');
-                var cookiestring2 = arrStr[0];
-                string[] arrStr2 = cookiestring2.Split('=');
-                this.cookie = arrStr2[1];
+                var setCookie = www.responseHeaders["SET-COOKIE"];
+                string[] cookieParts = setCookie.Split(';');
+                var sessionCookie = cookieParts[0];
+                string[] nameAndValue = sessionCookie.Split('=');
+                this.cookie = nameAndValue[1];
                 Debug.Log("cookie------------------" + (string.IsNullOrEmpty(cookie) ? "未获取" : "已获取"));
             }
         }
@@ -295,13 +295,13 @@ public class LoginControl : MonoBehaviour
 
                 string getWordsUrl = GlobalVar.UserID.serverURL + "getWords";
                 www = new WWW(getWordsUrl, form);
-                StartCoroutine(WaitForRequestWord1(www));
+                StartCoroutine(WaitForRequestWords(www));
             }
         }
     }
 
     //POST 用户拥有的第一个字帖里所包含的字
-    private IEnumerator WaitForRequestWord1(WWW www)
+    private IEnumerator WaitForRequestWords(WWW www)
     {
         yield return www;
         print(www.text);
@@ -456,11 +456,11 @@ public class LoginControl : MonoBehaviour
         }
         Debug.Log("Request Text---" + verifyResponse.DataAsText);
 
-        List<string> cookie1 = verifyResponse.Headers["set-cookie"];
-        string[] cookie2 = cookie1[0].Split(';');
-        string cookie3 = cookie2[0];
-        string[] cookie4 = cookie3.Split('=');
-        this.cookie = cookie4[1];
+        List<string> setCookies = verifyResponse.Headers["set-cookie"];
+        string[] cookieParts = setCookies[0].Split(';');
+        string sessionCookie = cookieParts[0];
+        string[] nameAndValue = sessionCookie.Split('=');
+        this.cookie = nameAndValue[1];
 
     }
 
@@ -484,16 +484,16 @@ public class LoginControl : MonoBehaviour
         loginRequest.Send();
     }
 
-    private void OnLoginRequestFinished(HTTPRequest LoginRequest, HTTPResponse LoginResponse)
+    private void OnLoginRequestFinished(HTTPRequest loginRequest, HTTPResponse loginResponse)
     {
-        if (LoginResponse == null)
+        if (loginResponse == null)
         {
             return;
         }
 
-        Debug.Log("登录的返回内容" + LoginResponse.DataAsText);
+        Debug.Log("登录的返回内容" + loginResponse.DataAsText);
 
-        JsonData jd = JsonMapper.ToObject(LoginResponse.DataAsText);
+        JsonData jd = JsonMapper.ToObject(loginResponse.DataAsText);
 
         msg = (string)jd["msg"];
         if (msg == "请求成功")

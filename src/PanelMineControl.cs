@@ -32,10 +32,6 @@ public class PanelMineControl : MonoBehaviour {
 	private WWW www;
 	private WWWForm form;
 
-	private static Dictionary<string,int> jx;
-
-	private static System.Action jy;
-
 	void Start () {
 		UnityEngine.Debug.Log("PanelMineControl----------------------");
 		subPanelUser.SetActive (false);
@@ -58,8 +54,8 @@ public class PanelMineControl : MonoBehaviour {
 		// 找后台，查询昵称
 		form = new WWWForm ();
 		form.AddField ("uid", PlayerPrefs.GetString ("UID"));
-		string getjimingURI = GlobalVar.UserID.serverURL + "getNickname";
-		www = new WWW (getjimingURI, form);
+		string getNichengURI = GlobalVar.UserID.serverURL + "getNickname";
+		www = new WWW (getNichengURI, form);
 		StartCoroutine (WaitForRequestNicheng (www));
 	}
 	IEnumerator WaitForRequestNicheng(WWW www){

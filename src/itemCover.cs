@@ -31,16 +31,15 @@ public class itemCover : InfinityBaseItem
 		StopAllCoroutines();
 		// Each list wraps by its own count, and both counts must be above zero.
 		text.text = GlobalVar.UserID.idList [Index % GlobalVar.UserID.idList.Count];
-		string msg = GlobalVar.UserID.imgUrlList [Index % GlobalVar.UserID.imgUrlList.Count];
+		string path = GlobalVar.UserID.imgUrlList [Index % GlobalVar.UserID.imgUrlList.Count];
 
 	
-		if (string.IsNullOrEmpty(msg))
+		if (string.IsNullOrEmpty(path))
 		{
 			avatar.sprite = spriteDefault;
 			urlAva = string.Empty;
 		} else
 		{
-			var path = msg;
 			// Set before the lookup so that the download callback rejects a result meant for an
 			// earlier row.
 			urlAva = path;
